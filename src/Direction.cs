@@ -1,0 +1,13 @@
+namespace ProjectCrimsonNinja
+{
+    /// <summary>
+    /// Four cardinal directions.
+    /// </summary>
+    public enum Direction
+    {
+        UP,
+        RIGHT,
+        DOWN,
+        LEFT
+    }
+}

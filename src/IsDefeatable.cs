@@ -1,0 +1,10 @@
+namespace ProjectCrimsonNinja
+{
+    /// <summary>
+    /// Implemented by things that react when defeated.
+    /// </summary>
+    public interface IsDefeatable
+    {
+        void Defeated();
+    }
+}
