@@ -298,7 +298,7 @@ namespace ProjectCrimsonNinja
 
         }
 
-        protected bool CloseTo(Vector2 vec, double distance)
+        protected bool CloseTo(Vector2 vec, double distance = 10)
         {
             if (Vector2.Distance(body.Position, vec) < distance)
             {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Tools;
+using static ProjectCrimsonNinja.Tools;
 #endregion
 
 namespace ProjectCrimsonNinja

@@ -13,7 +13,7 @@ using Microsoft.Xna.Framework.Graphics; //Used for drawing and texture managemen
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using OgmoXNA;
-using Tools; //My tools
+using static ProjectCrimsonNinja.Tools; //My tools
 using EasyStorage;
 #endregion
 

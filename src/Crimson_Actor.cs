@@ -10,7 +10,7 @@ using Microsoft.Xna.Framework.Graphics; //Used for drawing and texture managemen
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using OgmoXNA;
-using Tools; //My tools
+using static ProjectCrimsonNinja.Tools; //My tools
 #endregion
 
 namespace ProjectCrimsonNinja

@@ -11,7 +11,7 @@ using Microsoft.Xna.Framework.Media;
 using OgmoXNA;
 using OgmoXNA.Layers;
 using OgmoXNA.Values;
-using Tools;
+using static ProjectCrimsonNinja.Tools;
 
 namespace ProjectCrimsonNinja
 {
