@@ -1,0 +1,73 @@
+using System.IO;
+using EasyStorage;
+using Microsoft.Xna.Framework.GamerServices;
+using Xunit;
+
+namespace ProjectCrimsonNinja.Tests
+{
+    [Collection("Game")]
+    public class SaveTests
+    {
+        readonly GameFixture game;
+        public SaveTests(GameFixture game) { this.game = game; }
+
+        [Fact]
+        public void SaveDataKeepsDistinctLevelsAndBestTruncatedTimes()
+        {
+            SaveHandler.saveData data = new SaveHandler.saveData();
+            data.ImprintLevel(2, 3);
+            data.ImprintLevel(2, 3);
+            data.ImprintCollectible(1, 1);
+            data.ImprintCollectible(1, 1);
+            Assert.Single(data.levelsComplete);
+            Assert.Single(data.collectiblesCollected);
+            Assert.True(data.ContainsLevel(2, 3) && data.ContainsCollectible(1, 1));
+            Assert.False(data.ContainsLevel(3, 2));
+
+            data.AddTime(0, 1, 7325);   // 122 s
+            data.AddTime(0, 1, 9000);   // slower: kept at 122
+            data.AddTime(0, 2, 659);    // 10 s
+            data.AddTime(0, 2, 610);    // 10.16 truncates to 10, not lower: kept
+            data.AddTime(0, 2, 599);    // 9 s: better
+            Assert.Equal(122, data.ReturnTime(0, 1));
+            Assert.Equal(9, data.ReturnTime(0, 2));
+            Assert.Equal(0, data.ReturnTime(4, 4));
+            Assert.Equal(131, data.ReturnTotalTime());
+            Assert.Equal(2, data.AmountOfTimeRecords);
+        }
+
+        [Fact]
+        public void SaveAndLoadRoundTripOnlyWhenPaid()
+        {
+            string file = Path.Combine(SaveDevice.RootFolder, "Mute Crimson", "CRIMSON.XML");
+            game.Do(() =>
+            {
+                Assert.True(SaveHandler.SaveDevice.IsReady);
+                SaveHandler.saveData kept = SaveHandler.GameSaveData;
+                try
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(file));
+                    File.Delete(file);
+                    SaveHandler.GameSaveData = new SaveHandler.saveData { LastLevel = 3, LastChapter = 5, deadzone = 0.3f };
+                    SaveHandler.Save();
+                    Assert.False(File.Exists(file));
+
+                    Guide.IsTrialMode = false;
+                    SaveHandler.Save();
+                    Assert.True(File.Exists(file));
+                    SaveHandler.GameSaveData = new SaveHandler.saveData();
+                    SaveHandler.Load();
+                    Assert.Equal(3, SaveHandler.GameSaveData.LastLevel);
+                    Assert.Equal(5, SaveHandler.GameSaveData.LastChapter);
+                    Assert.Equal(0.3f, SaveHandler.GameSaveData.deadzone);
+                }
+                finally
+                {
+                    Guide.IsTrialMode = true;
+                    File.Delete(file);
+                    SaveHandler.GameSaveData = kept;
+                }
+            });
+        }
+    }
+}
