@@ -133,8 +133,8 @@ namespace ProjectCrimsonNinja
 
             int levelc = level;
             int chapterc = chapter;
-            // Fallback order: each miss steps the chapter down by one, and a chapter at or below
-            // zero wraps to chapter 10 of the previous level. For example, a missing 2-1 tries
+            // Fallback order: each miss steps the chapter down by one, and a chapter below zero
+            // wraps to chapter 10 of the previous level. For example, a missing 2-1 tries
             // 2-0, then 1-10, then 1-9. The loop only stops once a load succeeds.
             do
             {
@@ -145,7 +145,7 @@ namespace ProjectCrimsonNinja
                 catch (ContentLoadException)
                 {
                     chapterc--;
-                    if (chapterc <= 0)
+                    if (chapterc < 0)
                     {
                         chapterc = 10;
                         levelc--;

@@ -170,6 +170,7 @@ namespace ProjectCrimsonNinja
             optionsMenu.AddOption(new ToggleDeadzoneOption(optionsMenu));
             optionsMenu.AddOption(new ToggleDialogueOption(optionsMenu));
             optionsMenu.AddOption(new LoadCredits(optionsMenu));
+            optionsMenu.AddOption(new LoadMenuOption("Delete All Data", optionsMenu, "Delete Save", deleteDataMenu));
             optionsMenu.AddOption(new BackOption(optionsMenu));
 
             Menu returnToMenuConfirm = new Menu(this, 1, "NULL");

@@ -156,6 +156,22 @@ namespace ProjectCrimsonNinja.Tests
             Frames(3);
         }
 
+        /// <summary>Starts a stage the way the menus' level options do, and returns it once built.</summary>
+        internal Level Play(int level, int chapter)
+        {
+            Level before = Level;
+            Do(() =>
+            {
+                MenuHandler.GameInProgress = true;
+                LevelHandler.LevelCount = level;
+                LevelHandler.ChapterCount = chapter;
+                LevelHandler.SetupLoad = true;
+                Menus.GoToGame = true;
+            });
+            Wait(() => Level != before && Stack[0] is LevelHandler, 30);
+            return Level;
+        }
+
         /// <summary>Reads a private field, for state the game keeps to itself.</summary>
         public static object Private(object owner, string field)
         {

@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework.Audio;
+using Xunit;
+
+namespace ProjectCrimsonNinja.Tests
+{
+    [Collection("Game")]
+    public class StartTests
+    {
+        readonly GameFixture game;
+        public StartTests(GameFixture game) { this.game = game; }
+
+        [Fact]
+        public void StartUpShowsLogoThenTitleAndReachesTheMainMenuThroughTheStorageDevice()
+        {
+            // The fixture started the game, waited out the logo and pressed A on the title.
+            Assert.True(SaveHandler.Loaded);
+            Assert.True(SaveHandler.SaveDevice.IsReady);
+            Assert.True(MenuHandler.GameHasBegun);
+            Assert.Equal(32, ImageBank.textureBank.Count);
+            Assert.Equal(7, MedalHandler.medalList.Count);
+            game.Home();
+            Assert.Same(game.Menus, game.Top);
+            Assert.Equal(9, AudioHandler.CurrentBGTrack);
+        }
+
+        [Fact]
+        public void AudioHandlerPlaysMusicAndEveryEffectCue()
+        {
+            game.Play(3, 0);
+            game.Frames(3);
+            Cue music = (Cue)GameFixture.Private(typeof(AudioHandler), "currentBackgroundMusic");
+            Assert.Equal("track3", music.Name);
+            Assert.True(music.IsPlaying);
+
+            List<Cue> effects = (List<Cue>)GameFixture.Private(typeof(AudioHandler), "soundEffectList");
+            game.Do(() =>
+            {
+                foreach (string cue in new[] { "menuup", "menudown", "menuselect", "jump", "slice", "death", "lasershot", "arrow", "spikefall",
+                    "squidmove", "gravity", "bosshit", "bigexplosion", "coin", "crumble", "checkpoint", "warp" })
+                {
+                    AudioHandler.PlaySoundEffect(cue);
+                    Assert.True(effects[effects.Count - 1].IsPlaying, cue);
+                }
+            });
+            game.Frames(3);
+            SoundBank bank = (SoundBank)GameFixture.Private(typeof(AudioHandler), "soundBank");
+            foreach (int track in new[] { 0, 1, 2, 4, 5, 6, 8, 9, 10 })
+            {
+                Assert.Equal("track" + track, bank.GetCue("track" + track).Name);
+            }
+            game.Home();
+        }
+    }
+}
