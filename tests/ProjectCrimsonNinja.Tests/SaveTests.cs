@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using EasyStorage;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
@@ -68,6 +69,53 @@ namespace ProjectCrimsonNinja.Tests
                     SaveHandler.GameSaveData = kept;
                 }
             });
+        }
+
+        [Fact]
+        public void PaidGameSavesOnPurchaseLevelLoadAndMedalAndLoadsWhenTheDeviceIsSelected()
+        {
+            string file = Path.Combine(SaveDevice.RootFolder, "Mute Crimson", "CRIMSON.XML");
+            game.Home();
+            try
+            {
+                game.Do(() => { if (File.Exists(file)) File.Delete(file); Guide.IsTrialMode = false; });
+                game.Wait(() => File.Exists(file), 5);
+
+                game.Do(() => File.Delete(file));
+                game.Play(0, 2);
+                Assert.True(File.Exists(file));
+                Assert.Contains("<LastChapter>2</LastChapter>", File.ReadAllText(file));
+
+                game.Home();
+                game.Do(() =>
+                {
+                    File.Delete(file);
+                    game.Game.Components.OfType<MedalHandler>().First().BuildMedals();
+                    SaveHandler.GameSaveData.GameComplete = true;
+                });
+                game.Wait(() => MedalHandler.medalList[1].Unlocked, 5);
+                Assert.True(File.Exists(file));
+
+                game.Do(() =>
+                {
+                    SaveHandler.GameSaveData = new SaveHandler.saveData { LastLevel = 4 };
+                    SaveHandler.Save();
+                    SaveHandler.GameSaveData = new SaveHandler.saveData();
+                    SaveHandler.SaveDevice.PromptForDevice();
+                });
+                game.Wait(() => SaveHandler.GameSaveData.LastLevel == 4, 5);
+            }
+            finally
+            {
+                game.Do(() =>
+                {
+                    Guide.IsTrialMode = true;
+                    File.Delete(file);
+                    SaveHandler.GameSaveData = new SaveHandler.saveData();
+                    game.Game.Components.OfType<MedalHandler>().First().BuildMedals();
+                });
+                game.Home();
+            }
         }
     }
 }
