@@ -49,6 +49,14 @@ namespace ProjectCrimsonNinja.Tests
             {
                 Assert.Equal("track" + track, bank.GetCue("track" + track).Name);
             }
+
+            // The Music and Sound FX options set the categories' volumes.
+            AudioEngine engine = (AudioEngine)GameFixture.Private(typeof(AudioHandler), "audioEngine");
+            game.Do(() => { SaveHandler.GameSaveData.currentBGVolume = 0.25f; SaveHandler.GameSaveData.currentSFXVolume = 0.5f; });
+            game.Frames(2);
+            Assert.Equal(0.25f, ((float[])GameFixture.Private(engine.GetCategory("Music"), "_volume"))[0]);
+            Assert.Equal(0.5f, ((float[])GameFixture.Private(engine.GetCategory("SFX"), "_volume"))[0]);
+            game.Do(() => SaveHandler.GameSaveData = new SaveHandler.saveData());
             game.Home();
         }
     }
