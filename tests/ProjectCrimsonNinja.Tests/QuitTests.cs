@@ -6,8 +6,10 @@ namespace ProjectCrimsonNinja.Tests
 {
     /// <summary>
     /// Exit Game ends the process, so it is tried on the README's start in a process of its own,
-    /// on its own virtual display, with the keyboard.
+    /// on its own virtual display, with the keyboard; in the game's collection, so nothing else runs
+    /// beside it.
     /// </summary>
+    [Collection("Game")]
     public class QuitTests
     {
         [Fact]
@@ -15,7 +17,8 @@ namespace ProjectCrimsonNinja.Tests
         {
             string press = "xdotool keydown {0}; sleep 0.15; xdotool keyup {0}; sleep 0.5; ";
             string Keys(params string[] keys) { string s = ""; foreach (string k in keys) s += string.Format(press, k); return s; }
-            string script = "dotnet VirtualGamePad.dll & game=$!; sleep 8; "
+            string script = "dotnet VirtualGamePad.dll & game=$!; "
+                + "until xdotool search --name . >/dev/null 2>&1; do sleep 0.2; done; sleep 6; "
                 + Keys("a") + "sleep 2; "
                 + Keys("Down", "Down", "Down", "Down", "Down", "a", "a")       // Quit, then Back on the question
                 + "kill -0 $game || exit 98; "
