@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using OgmoXNA;
@@ -138,9 +139,10 @@ namespace ProjectCrimsonNinja.Tests
                 }
                 else
                 {
-                    typeof(BaseBossActor).GetField("health", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(boss, 1);
-                    typeof(BaseBossActor).GetField("invincible", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(boss, false);
-                    typeof(BaseBossActor).GetMethod("CheckForSwordStrike", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(boss, new[] { ((BaseActor)boss).Body, sword, Vector2.Zero });
+                    BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+                    typeof(BaseBossActor).GetField("health", hidden).SetValue(boss, 1);
+                    typeof(BaseBossActor).GetField("invincible", hidden).SetValue(boss, false);
+                    typeof(BaseBossActor).GetMethod("CheckForSwordStrike", hidden).Invoke(boss, new[] { ((BaseActor)boss).Body, sword, Vector2.Zero });
                 }
             });
             Assert.Equal(2, game.Get(() => captions.Count));
