@@ -953,7 +953,7 @@ namespace ProjectCrimsonNinja
 
             public void ChangeDialogText()
             {
-                OptionText = "Deadzone: " + SaveHandler.GameSaveData.deadzone * 100 + "%";
+                OptionText = "Deadzone: " + (int)(SaveHandler.GameSaveData.deadzone * 100) + "%";
             }
         }
 
