@@ -6,6 +6,7 @@ using System.Runtime.ExceptionServices;
 using System.Threading;
 using EasyStorage;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -170,6 +171,29 @@ namespace ProjectCrimsonNinja.Tests
             });
             Wait(() => Level != before && Stack[0] is LevelHandler, 30);
             return Level;
+        }
+
+        /// <summary>Places the player left of the target and swings the sword at it on the pad.</summary>
+        internal void Strike(Level level, CollisionBody target)
+        {
+            Do(() =>
+            {
+                level.PlayerOne.Body.MoveToVector2(target.Position - new Vector2(target.Width / 2 + 60, 0));
+                VirtualGamePad.SetButton(Buttons.DPadRight, true);
+                VirtualGamePad.SetButton(Buttons.X, true);
+            });
+            Frames(4);
+            Hold(Buttons.DPadRight, false);
+            Hold(Buttons.X, false);
+            Frames(20);
+        }
+
+        /// <summary>Pixels of the last frame drawn, before it is scaled to the window.</summary>
+        public Color[] Pixels(Rectangle area)
+        {
+            Color[] pixels = new Color[area.Width * area.Height];
+            Do(() => ((RenderTarget2D)Private(typeof(FinalRenderHandler), "target")).GetData(0, area, pixels, 0, pixels.Length));
+            return pixels;
         }
 
         /// <summary>Reads a private field, for state the game keeps to itself.</summary>

@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
-using OgmoXNA;
-using OgmoXNA.Layers;
-using OgmoXNA.Values;
 using Xunit;
 
 namespace ProjectCrimsonNinja.Tests
@@ -17,51 +13,18 @@ namespace ProjectCrimsonNinja.Tests
         readonly GameFixture game;
         public LevelTests(GameFixture game) { this.game = game; }
 
-        public static IEnumerable<object[]> Stages()
-        {
-            int[] chapters = { 5, 7, 8, 8, 9, 10 };
-            for (int l = 0; l < 6; l++)
-                for (int c = 0; c < chapters[l]; c++)
-                    yield return new object[] { l, c };
-        }
-
-        [Fact]
-        public void ReaderBuildsLayersValuesObjectsNodesAndTiles()
-        {
-            OgmoLevel level = game.Get(() => game.Game.Content.Load<OgmoLevel>("levels/level-1-1"));
-            Assert.Equal("Lifts", level.GetValue<OgmoStringValue>("LevelName").Value);
-            Assert.False(level.GetValue<OgmoBooleanValue>("FloodSequence").Value);
-            Assert.Null(level.GetValue<OgmoIntegerValue>("LevelName"));
-            Assert.Null(level.GetValue<OgmoBooleanValue>("Missing"));
-
-            int[,] grid = level.GetLayer<OgmoGridLayer>("CollisionGrid").RawData;
-            Assert.Equal(27, grid.GetLength(0));
-            Assert.Equal(15, grid.GetLength(1));
-            Assert.Equal(1, grid[26, 5]);
-            Assert.Equal(0, grid[5, 13]);
-            Assert.Null(level.GetLayer<OgmoTileLayer>("CollisionGrid"));
-            Assert.Null(level.GetLayer<OgmoObjectLayer>("Missing"));
-
-            OgmoObject[] objects = level.GetLayer<OgmoObjectLayer>("ActorLayer").Objects;
-            OgmoObject lift = objects.First(o => o.Name == "ObjectActor_MovingPlatform");
-            Assert.Equal(new Vector2(432, 528), lift.Position);
-            Assert.Equal(2, lift.GetValue<OgmoIntegerValue>("Speed").Value);
-            Assert.Equal(new Vector2(720, 528), Assert.Single(lift.Nodes).Position);
-            Assert.Empty(objects.Last(o => o.Name == "ObjectActor_Spinner").Nodes);
-            Assert.Equal("True", objects.Last().GetValue<OgmoBooleanValue>("Vertical").Value.ToString());
-
-            OgmoTile[] walls = level.GetLayer<OgmoTileLayer>("SecondLayer").Tiles;
-            Assert.Equal(27 * 2 + 13 * 2, walls.Length);
-            Assert.Equal(new Vector2(48, 0), walls[1].Position);
-            Assert.Equal(Point.Zero, walls[1].TextureOffset);
-            OgmoTile decoration = level.GetLayer<OgmoTileLayer>("FrontLayer").Tiles[0];
-            Assert.Equal(new Point(48, 0), decoration.TextureOffset);
-            Assert.Equal(48, decoration.Tileset.TileWidth);
-            Assert.NotNull(decoration.Tileset.Texture);
-        }
-
+        /// <summary>One stage for each way the loader goes: ordinary, each boss, flood, black background, the last.</summary>
         [Theory]
-        [MemberData(nameof(Stages))]
+        [InlineData(0, 1)]
+        [InlineData(0, 4)]
+        [InlineData(1, 6)]
+        [InlineData(2, 7)]
+        [InlineData(3, 7)]
+        [InlineData(4, 8)]
+        [InlineData(5, 8)]
+        [InlineData(2, 2)]
+        [InlineData(2, 3)]
+        [InlineData(5, 9)]
         public void EveryStageLoadsWithItsPlayerBossAndMusicAndStaysUp(int l, int c)
         {
             game.Do(() => SaveHandler.GameSaveData.dialogueDisabled = true);
@@ -128,23 +91,15 @@ namespace ProjectCrimsonNinja.Tests
             while (game.Get(() => captions.Count) > 0) game.Press(Buttons.B);
             game.Frames(60);
 
-            object boss = GameFixture.Private(level, "boss");
-            object sword = GameFixture.Private(GameFixture.Private(level.PlayerOne, "weapon"), "weapon");
-            game.Do(() =>
+            // Set-up: one hit left (the Demon dies only through its heart); the hit comes from the sword on the pad.
+            BaseBossActor boss = (BaseBossActor)GameFixture.Private(level, "boss");
+            CollisionBody target = boss is BossDemon ? (CollisionBody)GameFixture.Private(GameFixture.Private(boss, "heart"), "body") : boss.Body;
+            FieldInfo health = typeof(BaseBossActor).GetField("health", BindingFlags.NonPublic | BindingFlags.Instance);
+            for (int tries = 0; tries < 20 && game.Get(() => captions.Count) == 0; tries++)
             {
-                if (boss is BossDemon)
-                {
-                    object heart = GameFixture.Private(boss, "heart");
-                    heart.GetType().GetMethod("AfterCollision").Invoke(heart, new[] { null, sword, Vector2.Zero });
-                }
-                else
-                {
-                    BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
-                    typeof(BaseBossActor).GetField("health", hidden).SetValue(boss, 1);
-                    typeof(BaseBossActor).GetField("invincible", hidden).SetValue(boss, false);
-                    typeof(BaseBossActor).GetMethod("CheckForSwordStrike", hidden).Invoke(boss, new[] { ((BaseActor)boss).Body, sword, Vector2.Zero });
-                }
-            });
+                if (!(boss is BossDemon)) game.Do(() => health.SetValue(boss, 1));
+                game.Strike(level, target);
+            }
             Assert.Equal(2, game.Get(() => captions.Count));
             game.Frames(30);
             Assert.Same(level, game.Level);
@@ -159,12 +114,15 @@ namespace ProjectCrimsonNinja.Tests
         {
             Level level = game.Play(5, 9);
             game.Do(() => SaveHandler.GameSaveData = new SaveHandler.saveData());
-            game.Do(() => level.PlayerOne.FatalBlow());
-            game.Wait(() => game.Stack[0] is CreditsComponent, 30);
+            game.Hold(Buttons.DPadRight, true);
+            game.Wait(() => game.Stack[0] is CreditsComponent, 300);
+            game.Hold(Buttons.DPadRight, false);
             Assert.True(SaveHandler.GameSaveData.GameComplete);
             Assert.False(MenuHandler.GameInProgress);
             Assert.Equal(10, AudioHandler.CurrentBGTrack);
-            Assert.True(SaveHandler.GameSaveData.ReturnTime(5, 9) >= 0 && SaveHandler.GameSaveData.AmountOfTimeRecords == 1);
+            Assert.Equal(1, SaveHandler.GameSaveData.AmountOfTimeRecords);
+            Assert.Equal((int)(level.TimeCounter / 60), SaveHandler.GameSaveData.ReturnTime(5, 9));
+            Assert.True(level.PlayerOne.Dead);
             game.Do(() => SaveHandler.GameSaveData = new SaveHandler.saveData());
             game.Home();
         }

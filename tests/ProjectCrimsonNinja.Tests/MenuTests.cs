@@ -1,4 +1,6 @@
 using System.Collections;
+using System.Linq;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -107,18 +109,23 @@ namespace ProjectCrimsonNinja.Tests
         }
 
         [Fact]
-        public void ChecklistListsTheMedalsAndTheTotalTimeOnceEveryStageIsTimed()
+        public void ChecklistShowsEachMedalsIconAndTheTotalTimeOnceEveryStageIsTimed()
         {
             SaveHandler.saveData data = new SaveHandler.saveData();
             for (int i = 0; i < 47; i++) data.AddTime(i / 10, i % 10, 600);
             Fresh(data);
+            game.Do(() => game.Game.Components.OfType<MedalHandler>().First().BuildMedals());
             Choose(3);
             Assert.Equal("MedalStatisticsMenu", Opened(MainMenu).GetType().Name);
             game.Frames(5);
-            Assert.Equal(47, SaveHandler.GameSaveData.AmountOfTimeRecords);
+            // Icons stand at the right of each row: "On The Run" is locked, "End Games" (47 times, 470 s) unlocked.
+            Assert.Equal(new Color(67, 156, 75), game.Pixels(new Rectangle(1190, 105, 1, 1))[0]);
+            Assert.Equal(new Color(118, 148, 173), game.Pixels(new Rectangle(1190, 105 + 2 * 35, 1, 1))[0]);
+            Assert.Contains(Color.White, game.Pixels(new Rectangle(700, 348, 505, 20)));
             game.Press(Buttons.A);
             Assert.False(Lower(MainMenu));
             Fresh();
+            game.Do(() => game.Game.Components.OfType<MedalHandler>().First().BuildMedals());
         }
 
         [Fact]
@@ -152,11 +159,13 @@ namespace ProjectCrimsonNinja.Tests
             game.Press(Buttons.A);
             Assert.Equal(0.75f, SaveHandler.GameSaveData.currentSFXVolume);
             game.Press(Buttons.DPadDown);               // Deadzone
-            foreach (float deadzone in new[] { 0.1f, 0.05f, 0f, 0.5f, 0.45f })
+            Assert.Equal("Deadzone: 15%", Text(Options(options)[3]));
+            foreach (string deadzone in new[] { "10", "5", "0", "50", "45" })
             {
                 game.Press(Buttons.A);
-                Assert.Equal(deadzone, SaveHandler.GameSaveData.deadzone);
+                Assert.Equal("Deadzone: " + deadzone + "%", Text(Options(options)[3]));
             }
+            Assert.Equal(0.45f, SaveHandler.GameSaveData.deadzone);
             game.Press(Buttons.DPadDown);               // Dialogue
             game.Press(Buttons.A);
             Assert.Equal("Dialogue: Off", Text(Options(options)[4]));
@@ -224,15 +233,18 @@ namespace ProjectCrimsonNinja.Tests
         public void CreditsRollWithTheirTrackAndASkipsBackToTheEarlierOne()
         {
             Fresh();
-            Choose(4);
-            game.Press(Buttons.DPadDown, 5);
+            game.Play(2, 0);
+            game.Press(Buttons.Start);
+            game.Press(Buttons.DPadDown, 3);            // the pause menu's Options
+            game.Press(Buttons.A);
+            game.Press(Buttons.DPadDown, 5);            // Credits
             game.Press(Buttons.A);
             Assert.IsType<CreditsComponent>(game.Top);
             Assert.Equal(10, AudioHandler.CurrentBGTrack);
             game.Frames(30);
             game.Press(Buttons.A);
             Assert.Same(game.Menus, game.Top);
-            Assert.Equal(9, AudioHandler.CurrentBGTrack);
+            Assert.Equal(2, AudioHandler.CurrentBGTrack);
             Fresh();
         }
 

@@ -93,21 +93,27 @@ namespace ProjectCrimsonNinja.Tests
         [Fact]
         public void DeathRespawnsAtTheCheckpointAndResetsWhatTheCheckpointHasNotKept()
         {
-            Level level = Play(0, 2);
+            // Killed by the spike ball during a gust: the coin, the gravity and the wind go back.
+            Level level = Play(1, 4);
             PlayerActor player = level.PlayerOne;
             Vector2 spawn = level.CurrentCheckpoint;
-            ObjectActor_Coin coin = Find<ObjectActor_Coin>();
-            Teleport(level, Position(coin));
+            object wind = GameFixture.Private(level, "windEffect");
+            Teleport(level, Position(Find<ObjectActor_Coin>()));
             game.Wait(() => level.IsCoinCollected, 10);
-            game.Do(() => CollisionEngine.Gravity = new Point(0, -10));
-            game.Do(() => player.FatalBlow());
-            Assert.True(player.Dead);
+            game.Wait(() => CollisionEngine.Gravity.X != 0, 400);
+            Teleport(level, Position(Find<BaseEnemyActor>(e => e.image == ImageBank.textureBank["SpikeBall_Texture"])));
+            game.Wait(() => player.Dead, 5);
             game.Wait(() => !player.Dead, 400);
             Assert.Equal(spawn.X, Position(player).X);
             Assert.False(level.IsCoinCollected);
             Assert.Equal(new Point(0, 10), CollisionEngine.Gravity);
+            Assert.False((bool)GameFixture.Private(wind, "windOn"));
 
-            Teleport(level, Position(coin));
+            // A checkpoint keeps the coin (this stage has no hazard).
+            level = Play(0, 2);
+            player = level.PlayerOne;
+            spawn = level.CurrentCheckpoint;
+            Teleport(level, Position(Find<ObjectActor_Coin>()));
             game.Wait(() => level.IsCoinCollected, 10);
             ObjectActor_Trigger checkpoint = Find<ObjectActor_Trigger>();
             Teleport(level, Position(checkpoint));
@@ -117,14 +123,42 @@ namespace ProjectCrimsonNinja.Tests
             game.Wait(() => !player.Dead, 400);
             Assert.Equal(level.CurrentCheckpoint.X, Position(player).X);
             Assert.True(level.IsCoinCollected);
+
+            // The flood that reaches the player sinks back to its start.
+            level = Play(2, 2);
+            object flood = GameFixture.Private(level, "caveFloodEffect");
+            float floodStart = ((Vector2)GameFixture.Private(flood, "initialPosition")).Y;
+            game.Wait(() => level.PlayerOne.Dead, 120);
+            game.Wait(() => !level.PlayerOne.Dead, 400);
+            Assert.True(((Vector2)GameFixture.Private(flood, "position")).Y > floodStart - 5);
+
+            // A boss that was hit gets its health back when the player dies on it.
+            level = Play(0, 4);
+            BaseBossActor boss = (BaseBossActor)GameFixture.Private(level, "boss");
+            game.Strike(level, boss.Body);
+            Assert.Equal(3, GameFixture.Private(boss, "health"));
+            Teleport(level, Position(boss));
+            game.Wait(() => level.PlayerOne.Dead, 5);
+            game.Wait(() => !level.PlayerOne.Dead, 400);
+            Assert.Equal(4, GameFixture.Private(boss, "health"));
             Done();
         }
 
         [Fact]
         public void ObjectsDoWhatTheirNamesSay()
         {
-            // Spikes kill.
+            // A one-way platform lets a jump through from below and holds the player from above.
             Level level = Play(0, 1);
+            ObjectActor_Platform platform = Find<ObjectActor_Platform>();
+            Teleport(level, new Vector2(Position(platform).X, 600));
+            game.Frames(10);
+            game.Hold(Buttons.A, true);
+            game.Frames(20);
+            game.Hold(Buttons.A, false);
+            game.Frames(60);
+            Assert.True(Position(level.PlayerOne).Y < Position(platform).Y - 40);
+
+            // Spikes kill.
             Teleport(level, Position(Find<ObjectActor_Spikes>()) - new Vector2(0, 40));
             game.Wait(() => level.PlayerOne.Dead, 20);
 
@@ -134,7 +168,7 @@ namespace ProjectCrimsonNinja.Tests
             Teleport(level, Position(crumble) - new Vector2(0, 72));
             game.Wait(() => crumble.Body.Disabled, 120);
 
-            // A belt carries the player; a one-way platform holds from above.
+            // A belt carries the player.
             level = Play(1, 0);
             ObjectActor_ConveyorBelt belt = Find<ObjectActor_ConveyorBelt>();
             Teleport(level, Position(belt) - new Vector2(0, 72));
@@ -149,6 +183,13 @@ namespace ProjectCrimsonNinja.Tests
             game.Frames(20);
             Assert.NotEqual(liftAt, Position(lift));
             Assert.NotEqual(spinnerAt, Position(spinner));
+            // Past its last node it heads back to the first and keeps going.
+            game.Frames(200);
+            Vector2 looped = Position(spinner);
+            Assert.Equal(spinnerAt.Y, looped.Y);
+            Assert.InRange(looped.X, spinnerAt.X - 12, 780);
+            game.Frames(3);
+            Assert.NotEqual(looped, Position(spinner));
 
             // A warp sends the player to its partner.
             level = Play(1, 2);
@@ -212,19 +253,7 @@ namespace ProjectCrimsonNinja.Tests
             {
                 Level level = Play(l, c);
                 BaseEnemyActor enemy = Find<BaseEnemyActor>(e => e.image == ImageBank.textureBank[image]);
-                for (int tries = 0; tries < 5 && !enemy.Dead; tries++)
-                {
-                    game.Do(() =>
-                    {
-                        level.PlayerOne.Body.MoveToVector2(Position(enemy) - new Vector2(enemy.Body.Width / 2 + 60, 0));
-                        VirtualGamePad.SetButton(Buttons.DPadRight, true);
-                        VirtualGamePad.SetButton(Buttons.X, true);
-                    });
-                    game.Frames(4);
-                    game.Hold(Buttons.DPadRight, false);
-                    game.Hold(Buttons.X, false);
-                    game.Frames(20);
-                }
+                for (int tries = 0; tries < 5 && !enemy.Dead; tries++) game.Strike(level, enemy.Body);
                 Assert.True((image != "SpikeBall_Texture") == enemy.Dead, image);
             }
             Done();
@@ -241,7 +270,16 @@ namespace ProjectCrimsonNinja.Tests
             game.Frames(130);
             Assert.NotEmpty((System.Collections.IList)GameFixture.Private(Find<BaseEnemyActor>(e => e.image == ImageBank.textureBank["ArrowShooter_Texture"]), "projectileList"));
 
+            // The flamethrower burns the player standing on it once it fires.
             level = Play(1, 5);
+            game.Wait(() => Level.WorldSyncCounter % 211 < 100, 220);
+            Teleport(level, Position(Find<BaseEnemyActor>(e => e.image == ImageBank.textureBank["Flamethrower_Off_Texture"] && e.Body.Position.X < 600)) - new Vector2(0, 72));
+            game.Frames(5);
+            Assert.False(level.PlayerOne.Dead);
+            game.Wait(() => level.PlayerOne.Dead, 220);
+            Assert.InRange(Level.WorldSyncCounter % 211, 150, 210);
+            game.Wait(() => !level.PlayerOne.Dead, 400);
+
             BaseEnemyActor spike = Find<BaseEnemyActor>(e => e.Body.Height == 96);
             float spikeY = Position(spike).Y;
             Teleport(level, new Vector2(Position(spike).X, 600));
@@ -252,14 +290,29 @@ namespace ProjectCrimsonNinja.Tests
         [Fact]
         public void EffectsFollowTheStage()
         {
-            Assert.NotNull(GameFixture.Private(Play(0, 0), "clouds"));
-            Assert.NotNull(GameFixture.Private(Play(1, 0), "windEffect"));
-            Level flood = Play(2, 2);
-            object effect = GameFixture.Private(flood, "caveFloodEffect");
-            Assert.NotNull(effect);
-            Assert.Null(GameFixture.Private(flood, "windEffect"));
-            Assert.True(Play(2, 3).BlackBackground);
-            Assert.False(Play(2, 4).BlackBackground);
+            // Clouds drift over act 1.
+            Level level = Play(0, 0);
+            object cloud = ((System.Collections.IList)GameFixture.Private(GameFixture.Private(level, "clouds"), "clouds"))[0];
+            Vector2 cloudAt = (Vector2)GameFixture.Private(cloud, "position");
+            game.Frames(5);
+            Assert.NotEqual(cloudAt, (Vector2)GameFixture.Private(cloud, "position"));
+
+            // Wind in act 2 pushes a player who stands still.
+            level = Play(1, 2);
+            float x = Position(level.PlayerOne).X;
+            game.Wait(() => Position(level.PlayerOne).X < x - 20, 400);
+
+            // The flood rises.
+            object flood = GameFixture.Private(Play(2, 2), "caveFloodEffect");
+            float floodY = ((Vector2)GameFixture.Private(flood, "position")).Y;
+            game.Frames(10);
+            Assert.True(((Vector2)GameFixture.Private(flood, "position")).Y < floodY);
+
+            // A black-background stage clears to black where others clear to white.
+            Play(2, 3);
+            Assert.Equal(Color.Black, game.Pixels(new Rectangle(640, 300, 1, 1))[0]);
+            Play(2, 4);
+            Assert.Equal(Color.White, game.Pixels(new Rectangle(640, 300, 1, 1))[0]);
             Done();
         }
     }

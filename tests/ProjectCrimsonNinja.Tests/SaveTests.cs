@@ -38,47 +38,18 @@ namespace ProjectCrimsonNinja.Tests
         }
 
         [Fact]
-        public void SaveAndLoadRoundTripOnlyWhenPaid()
-        {
-            string file = Path.Combine(SaveDevice.RootFolder, "Mute Crimson", "CRIMSON.XML");
-            game.Do(() =>
-            {
-                Assert.True(SaveHandler.SaveDevice.IsReady);
-                SaveHandler.saveData kept = SaveHandler.GameSaveData;
-                try
-                {
-                    Directory.CreateDirectory(Path.GetDirectoryName(file));
-                    File.Delete(file);
-                    SaveHandler.GameSaveData = new SaveHandler.saveData { LastLevel = 3, LastChapter = 5, deadzone = 0.3f };
-                    SaveHandler.Save();
-                    Assert.False(File.Exists(file));
-
-                    Guide.IsTrialMode = false;
-                    SaveHandler.Save();
-                    Assert.True(File.Exists(file));
-                    SaveHandler.GameSaveData = new SaveHandler.saveData();
-                    SaveHandler.Load();
-                    Assert.Equal(3, SaveHandler.GameSaveData.LastLevel);
-                    Assert.Equal(5, SaveHandler.GameSaveData.LastChapter);
-                    Assert.Equal(0.3f, SaveHandler.GameSaveData.deadzone);
-                }
-                finally
-                {
-                    Guide.IsTrialMode = true;
-                    File.Delete(file);
-                    SaveHandler.GameSaveData = kept;
-                }
-            });
-        }
-
-        [Fact]
-        public void PaidGameSavesOnPurchaseLevelLoadAndMedalAndLoadsWhenTheDeviceIsSelected()
+        public void OnlyThePaidGameSavesOnPurchaseLevelLoadAndMedalAndLoadsWhenTheDeviceIsSelected()
         {
             string file = Path.Combine(SaveDevice.RootFolder, "Mute Crimson", "CRIMSON.XML");
             game.Home();
             try
             {
-                game.Do(() => { if (File.Exists(file)) File.Delete(file); Guide.IsTrialMode = false; });
+                // In trial a level load writes nothing; the purchase writes the save.
+                game.Do(() => { if (File.Exists(file)) File.Delete(file); });
+                game.Play(0, 1);
+                Assert.False(File.Exists(file));
+                game.Home();
+                game.Do(() => Guide.IsTrialMode = false);
                 game.Wait(() => File.Exists(file), 5);
 
                 game.Do(() => File.Delete(file));

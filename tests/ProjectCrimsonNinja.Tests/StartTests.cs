@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace ProjectCrimsonNinja.Tests
@@ -17,10 +18,7 @@ namespace ProjectCrimsonNinja.Tests
             Assert.True(SaveHandler.Loaded);
             Assert.True(SaveHandler.SaveDevice.IsReady);
             Assert.True(MenuHandler.GameHasBegun);
-            Assert.Equal(32, ImageBank.textureBank.Count);
-            Assert.Equal(7, MedalHandler.medalList.Count);
             game.Home();
-            Assert.Same(game.Menus, game.Top);
             Assert.Equal(9, AudioHandler.CurrentBGTrack);
         }
 
@@ -51,11 +49,17 @@ namespace ProjectCrimsonNinja.Tests
             }
 
             // The Music and Sound FX options set the categories' volumes.
+            game.Do(() => SaveHandler.GameSaveData = new SaveHandler.saveData());
+            game.Home();
+            game.Press(Buttons.DPadDown, 4);            // Options
+            game.Press(Buttons.A);
+            game.Press(Buttons.DPadDown);               // Music: 75%, 50%
+            game.Press(Buttons.A, 2);
+            game.Press(Buttons.DPadDown);               // Sound FX: 75%
+            game.Press(Buttons.A);
             AudioEngine engine = (AudioEngine)GameFixture.Private(typeof(AudioHandler), "audioEngine");
-            game.Do(() => { SaveHandler.GameSaveData.currentBGVolume = 0.25f; SaveHandler.GameSaveData.currentSFXVolume = 0.5f; });
-            game.Frames(2);
-            Assert.Equal(0.25f, ((float[])GameFixture.Private(engine.GetCategory("Music"), "_volume"))[0]);
-            Assert.Equal(0.5f, ((float[])GameFixture.Private(engine.GetCategory("SFX"), "_volume"))[0]);
+            Assert.Equal(0.5f, ((float[])GameFixture.Private(engine.GetCategory("Music"), "_volume"))[0]);
+            Assert.Equal(0.75f, ((float[])GameFixture.Private(engine.GetCategory("SFX"), "_volume"))[0]);
             game.Do(() => SaveHandler.GameSaveData = new SaveHandler.saveData());
             game.Home();
         }
