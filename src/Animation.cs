@@ -147,9 +147,9 @@ namespace ProjectCrimsonNinja
                         // If the animation is not a loop, the end of the animation has been reached
                         else { animationOver = true; startAnimation = false; }
                     }
-                    else if (backwards == true && animationCounter == 0)
+                    else if (backwards == true && animationCounter < 0)
                     {
-                        // Going backwards, the animation ends as soon as it reaches frame 0, and
+                        // Going backwards, the animation ends once it steps past frame 0, and
                         // looping is ignored in this direction.
                         startAnimation = false;
                         animationOver = true;

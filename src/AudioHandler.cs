@@ -44,6 +44,7 @@ namespace ProjectCrimsonNinja
 
             // Set the title screen song
             currentBackgroundMusic = soundBank.GetCue("track0");
+            currentBackgroundMusic.Play();
             // Track 9 is the track requested once the title cue stops, since Update fetches
             // "track" plus this number.
             currentBGTrack = 9;
@@ -89,6 +90,7 @@ namespace ProjectCrimsonNinja
             if (currentBackgroundMusic.IsPlaying == false)
             {
                 // Select new background music
+                currentBackgroundMusic.Dispose();
                 currentBackgroundMusic = soundBank.GetCue("track" + currentBGTrack);
                 // When a cue ends or is stopped, a fresh cue for currentBGTrack is fetched and
                 // played, so music loops and track changes take effect here.
@@ -121,6 +123,7 @@ namespace ProjectCrimsonNinja
                     // Finished cues are disposed so their resources are released.
                     soundEffectList[i].Dispose();
                     soundEffectList.RemoveAt(i);
+                    i--;
                 }
             }
         }

@@ -107,6 +107,7 @@ namespace ProjectCrimsonNinja
             // stays at zero.
             bloodEffect.Reset();
             bloodEffect.Position = body.Position;
+            AudioHandler.PlaySoundEffect("bigexplosion");
             level.WipeEnemies();
             
             body.Disabled = true;
@@ -119,8 +120,6 @@ namespace ProjectCrimsonNinja
             {
                 bloodEffect.Update(gameTime);
                
-                // This runs on every update while health is zero, not only once.
-                AudioHandler.PlaySoundEffect("bigexplosion");
 
                 // Completion waits for the blood effect's timer, so the boss lingers for the
                 // effect's full duration first.

@@ -168,9 +168,8 @@ namespace ProjectCrimsonNinja
                 }
 
 
-                // The division is integer division, and 8, 9 or 10 divided by 10 gives 0, so
-                // randomFactor is always 1.
-                randomFactor = (random.Next(8, 11) / 10) + 1;
+                // 8, 9 or 10 tenths plus one, so randomFactor is 1.8, 1.9 or 2.
+                randomFactor = (random.Next(8, 11) / 10f) + 1;
                 
             }
 

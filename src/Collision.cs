@@ -224,7 +224,7 @@ namespace ProjectCrimsonNinja
 			{     
 				foreach (Rectangle rectangle in rectanglesToDraw)
 				{
-					spriteBatch.Draw(handler.Game.Content.Load<Texture2D>("assets/etc/collision"), rectangle, rectangle, Color.Red);
+					spriteBatch.Draw(handler.Game.Content.Load<Texture2D>("assets/etc/collision"), rectangle, null, Color.Red);
 				}
 			}
 

@@ -64,6 +64,10 @@ namespace ProjectCrimsonNinja
                     ExitToMenu();
                 }
                 currentLevel.Update(gameTime);
+                if (shakingScreen)
+                {
+                    ShakeingScreen(gameTime);
+                }
                 
                 if (currentLevel.ActComplete || currentLevel.LevelComplete)
                 {
@@ -124,7 +128,7 @@ namespace ProjectCrimsonNinja
                                   DepthStencilState.None,
                                   RasterizerState.CullCounterClockwise,
                                   null,
-                                  Matrix.CreateTranslation(new Vector3(-(int)Level.LevelCamera.CurrentPosition.X, -(int)Level.LevelCamera.CurrentPosition.Y, 0)) *
+                                  Matrix.CreateTranslation(new Vector3(-(int)Level.LevelCamera.CurrentPosition.X + shakeJitter, -(int)Level.LevelCamera.CurrentPosition.Y, 0)) *
                                   Matrix.CreateRotationZ(0) * Matrix.CreateScale(new Vector3(1, 1, 0)) *
                                   Matrix.CreateTranslation(new Vector3(ProjectCrimsonNinja.ScreenWidth/2, ProjectCrimsonNinja.ScreenHeight/2, 0)));
                 currentLevel.Draw(spriteBatch, gameTime);

@@ -27,6 +27,7 @@ namespace ProjectCrimsonNinja
 			if(level.IsCoinCollected == true)
 			{
 				collected = true;
+				complete = true;
 			}
 		}
 		#endregion
@@ -86,7 +87,8 @@ namespace ProjectCrimsonNinja
 		#region Misc
 		public void Reset()
 		{
-			// Once Defeated has marked it complete, a death no longer brings the coin back.
+			// Once complete (collected before this visit, or marked by Defeated), a death no longer
+			// brings the coin back.
 			if(complete == false)
 			{
 				body.Disabled = false;

@@ -158,10 +158,12 @@ namespace ProjectCrimsonNinja
             if (move > 0)
             {
                 direction = 1;
+                tex = downTex;
             }
             else
             {
                 direction = -1;
+                tex = upTex;
             }
             toLocation = nodePosition;
             fromLocation = initialPosition;

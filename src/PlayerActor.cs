@@ -723,7 +723,10 @@ namespace ProjectCrimsonNinja
                         {
                             this.StoppedJumping();
                         }
-                        playerState = PlayerState.Running;
+                        if (playerState != PlayerState.Attacking)
+                        {
+                            playerState = PlayerState.Running;
+                        }
                     }
                 }
             }
@@ -752,7 +755,7 @@ namespace ProjectCrimsonNinja
                     {
                         if (direction == Tools.VecDirection.LEFT || direction == Tools.VecDirection.RIGHT)
                         {
-                            if (jumping || playerState == PlayerState.Falling)
+                            if (jumping || playerState == PlayerState.Falling || playerState == PlayerState.Attacking)
                             {
                                 if (direction == Tools.VecDirection.LEFT)
                                 {

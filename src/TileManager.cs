@@ -413,7 +413,7 @@ namespace ProjectCrimsonNinja
             int atGridX = (int)body.Position.X / Tile.Width;
             int atGridY = (int)body.Position.Y / Tile.Height;
             
-            Vector2 place = Vector2.Zero;
+            Vector2 place = body.Position;
             Direction directionVector = Direction.DOWN;
             int upTile = 0;
             int rightTile = 0;
@@ -426,10 +426,16 @@ namespace ProjectCrimsonNinja
                 downTile = distanceList[(int)Direction.DOWN];
                 leftTile = distanceList[(int)Direction.LEFT];
 
+                // A side whose scan ran off the grid without meeting a solid cell is never chosen.
+                if (SafeArray(collisionGrid, atGridX, atGridY - upTile) != 1) upTile = int.MaxValue;
+                if (SafeArray(collisionGrid, atGridX + rightTile, atGridY) != 1) rightTile = int.MaxValue;
+                if (SafeArray(collisionGrid, atGridX, atGridY + downTile) != 1) downTile = int.MaxValue;
+                if (SafeArray(collisionGrid, atGridX - leftTile, atGridY) != 1) leftTile = int.MaxValue;
 
                 // Left and right win only on a strict minimum. Up and down also win ties with a
                 // side, so a body equally close to a wall and a floor is handled as floor or
-                // ceiling. If no branch matches, the result stays DOWN.
+                // ceiling. If no branch matches, the result stays DOWN and the body stays where
+                // it is.
                 if (leftTile < rightTile && leftTile < downTile && leftTile < upTile)
                 {
                     directionVector = Direction.LEFT;
@@ -439,8 +445,6 @@ namespace ProjectCrimsonNinja
                         body.Rotation = MathHelper.ToRadians(90);
                     }
                    
-                    // SafeArray clamps the index, so a distance that runs past the grid edge reads
-                    // the border tile instead of throwing.
                     place = new Vector2(SafeArray(objectTileGrid, atGridX - leftTile, atGridY).Body.Position.X + Tile.Width / 2 + body.Width / 2, SafeArray(objectTileGrid, atGridX - leftTile, atGridY).Body.Position.Y);
                 }
                 else if (rightTile < leftTile && rightTile < downTile && rightTile < upTile)

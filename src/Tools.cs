@@ -121,7 +121,7 @@ namespace ProjectCrimsonNinja
                 this.tickLength = length;
                 this.ticksReached = 0;
                 if (this.tickLength != 0)
-                    this.prolongTickTimer = new Timer();
+                    this.prolongTickTimer = new Timer(this.tickLength);
                
             }
 
@@ -133,8 +133,8 @@ namespace ProjectCrimsonNinja
                 this.timer += gameTime.ElapsedGameTime.TotalSeconds;
 
                 // Integer division: with 3 ticks, 100 / 3 = 33, so ticks fire at 0, 33 and 66
-                // percent.
-                if (this.Percentage >= (100 / this.AmountOfTicks) * ticksReached)
+                // percent, and no more than AmountOfTicks before the limit resets the timer.
+                if (ticksReached < this.AmountOfTicks && this.Percentage >= (100 / this.AmountOfTicks) * ticksReached)
                 {
                     this.ticksReached++;
                     this.tick = true;
@@ -274,6 +274,9 @@ namespace ProjectCrimsonNinja
                 Vector2 newPosition = Vector2.Lerp(currentPosition, cameraBody.Position, 0.1f);
                 currentPosition = newPosition;
 
+                if (this.rotating) this.RotatingScreen();
+                if (this.scaling) this.ZoomingScreen();
+
                 this.UpdateCameraRectangles();
             }
 
@@ -328,8 +331,8 @@ namespace ProjectCrimsonNinja
             /// </summary>
             private void IncreaseDecrease(ref float current, float to, float amount)
             {
-                // Snaps when within 0.005, so small steps land exactly on the target instead of
-                // overshooting around it.
+                // Snaps when within 0.005, and a step never passes the target, so the value lands
+                // exactly on it.
                 if (Math.Abs(current - to) < 0.005)
                     current = to;
 
@@ -338,13 +341,13 @@ namespace ProjectCrimsonNinja
 
                 if (current < to)
                 {
-                    current += amount;
+                    current = Math.Min(current + amount, to);
                     return;
                 }
 
                 if (current > to)
                 {
-                    current -= amount;
+                    current = Math.Max(current - amount, to);
                     return;
                 }
             }

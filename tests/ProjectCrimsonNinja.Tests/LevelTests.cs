@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -104,6 +105,10 @@ namespace ProjectCrimsonNinja.Tests
             game.Frames(30);
             Assert.Same(level, game.Level);
             while (game.Get(() => captions.Count) > 0) game.Press(Buttons.B);
+            // The explosion sounds once, not on every frame of the blood effect.
+            game.Frames(20);
+            List<Cue> effects = (List<Cue>)GameFixture.Private(typeof(AudioHandler), "soundEffectList");
+            Assert.InRange(game.Get(() => effects.FindAll(cue => cue.Name == "bigexplosion").Count), 0, 1);
             game.Wait(() => game.Level != level, 400);
             Assert.Equal((nextLevel, nextChapter), (LevelHandler.LevelCount, LevelHandler.ChapterCount));
             game.Home();

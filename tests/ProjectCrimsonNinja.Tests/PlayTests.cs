@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -109,6 +110,14 @@ namespace ProjectCrimsonNinja.Tests
             Assert.Equal(new Point(0, 10), CollisionEngine.Gravity);
             Assert.False((bool)GameFixture.Private(wind, "windOn"));
 
+            // A coin collected on an earlier visit stays collected through a death.
+            game.Do(() => SaveHandler.GameSaveData = new SaveHandler.saveData { dialogueDisabled = true });
+            game.Do(() => SaveHandler.GameSaveData.ImprintCollectible(1, 4));
+            level = game.Play(1, 4);
+            game.Do(() => level.PlayerOne.FatalBlow());
+            game.Wait(() => !level.PlayerOne.Dead, 400);
+            Assert.True(level.IsCoinCollected);
+
             // A checkpoint keeps the coin (this stage has no hazard).
             level = Play(0, 2);
             player = level.PlayerOne;
@@ -159,8 +168,13 @@ namespace ProjectCrimsonNinja.Tests
             Assert.True(Position(level.PlayerOne).Y < Position(platform).Y - 40);
 
             // Spikes kill.
-            Teleport(level, Position(Find<ObjectActor_Spikes>()) - new Vector2(0, 40));
+            ObjectActor_Spikes spikes = Find<ObjectActor_Spikes>();
+            Teleport(level, Position(spikes) - new Vector2(0, 40));
             game.Wait(() => level.PlayerOne.Dead, 20);
+            // Spikes as far from the floor as from the ceiling, with the walls further off, stay put.
+            Vector2 midway = new Vector2(8 * Tile.Width + 6, 7 * Tile.Height + 4);
+            game.Do(() => { spikes.Body.MoveToVector2(midway); level.TileManager.FindNearestTile(spikes.Body, true); });
+            Assert.Equal(midway, Position(spikes));
 
             // A crumble platform gives way a second after it is stood on.
             level = Play(0, 3);
@@ -255,6 +269,11 @@ namespace ProjectCrimsonNinja.Tests
                 BaseEnemyActor enemy = Find<BaseEnemyActor>(e => e.image == ImageBank.textureBank[image]);
                 for (int tries = 0; tries < 5 && !enemy.Dead; tries++) game.Strike(level, enemy.Body);
                 Assert.True((image != "SpikeBall_Texture") == enemy.Dead, image);
+                // Each blood drop falls at 1.8 to 2 times the pull, never at the plain pull.
+                List<float> pulls = game.Get(() => ((System.Collections.IList)GameFixture.Private(GameFixture.Private(enemy, "bloodEffect"), "particleList"))
+                    .Cast<object>().Select(drop => (float)GameFixture.Private(drop, "randomFactor")).ToList());
+                Assert.Equal(enemy.Dead, pulls.Count > 0);
+                Assert.All(pulls, pull => Assert.InRange(pull, 1.5f, 2f));
             }
             Done();
         }

@@ -69,11 +69,21 @@ namespace ProjectCrimsonNinja.Tests
             for (int i = 1; i <= 10; i++)
             {
                 if (timer.UpdateTimerAndCheck(step)) fired.Add(i);
-                if (timer.TickReached() && i < 8) ticks.Add(i);
+                if (timer.TickReached()) ticks.Add(i);
             }
-            Assert.Equal(new[] { 1, 3, 6 }, ticks);
+            Assert.Equal(new[] { 1, 3, 6, 9 }, ticks);
             Assert.Equal(new[] { 8 }, fired);
             Assert.Equal(0.25, timer.CurrentTime);
+
+            // A tick length keeps each tick raised for that long.
+            timer = new Tools.Timer(1.0, 3, 0.25);
+            ticks.Clear();
+            for (int i = 1; i <= 7; i++)
+            {
+                timer.UpdateTimerAndCheck(step);
+                if (timer.TickReached()) ticks.Add(i);
+            }
+            Assert.Equal(new[] { 1, 2, 3, 4, 6, 7 }, ticks);
         }
 
         [Fact]
@@ -90,6 +100,10 @@ namespace ProjectCrimsonNinja.Tests
             game.Do(() => level.PlayerOne.Body.MoveToVector2(new Vector2(60, 100)));
             game.Frames(90);
             Assert.Equal(640 - 24, Level.LevelCamera.CurrentPosition.X);
+            // Rotation and zoom ease to their targets and settle on them.
+            game.Do(() => { Level.LevelCamera.RotateScreen(0.5f, 1); Level.LevelCamera.ScaleScreen(2, 1); });
+            game.Frames(100);
+            Assert.Equal((0.5f, 2f), game.Get(() => (Level.LevelCamera.Rotation, Level.LevelCamera.Scale)));
             game.Do(() => SaveHandler.GameSaveData = new SaveHandler.saveData());
             game.Home();
         }
