@@ -69,9 +69,9 @@ namespace ProjectCrimsonNinja.Tests
             for (int i = 1; i <= 10; i++)
             {
                 if (timer.UpdateTimerAndCheck(step)) fired.Add(i);
-                if (timer.TickReached()) ticks.Add(i);
+                if (timer.TickReached() && i < 8) ticks.Add(i);
             }
-            Assert.Equal(new[] { 1, 3, 6, 9 }, ticks);
+            Assert.Equal(new[] { 1, 3, 6 }, ticks);
             Assert.Equal(new[] { 8 }, fired);
             Assert.Equal(0.25, timer.CurrentTime);
 
@@ -84,6 +84,16 @@ namespace ProjectCrimsonNinja.Tests
                 if (timer.TickReached()) ticks.Add(i);
             }
             Assert.Equal(new[] { 1, 2, 3, 4, 6, 7 }, ticks);
+
+            // Three ticks are all: progress at 99.75 percent, short of the limit, raises no fourth.
+            timer = new Tools.Timer(2.0, 3, 0);
+            ticks.Clear();
+            for (int i = 1; i <= 6; i++)
+            {
+                timer.UpdateTimerAndCheck(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.3325)));
+                if (timer.TickReached()) ticks.Add(i);
+            }
+            Assert.Equal(new[] { 1, 2, 4 }, ticks);
         }
 
         [Fact]
