@@ -120,7 +120,6 @@ namespace ProjectCrimsonNinja
             {
                 bloodEffect.Update(gameTime);
                
-
                 // Completion waits for the blood effect's timer, so the boss lingers for the
                 // effect's full duration first.
                 if (bloodEffect.Complete)
