@@ -62,12 +62,12 @@ namespace ProjectCrimsonNinja
 
             AudioCategory sfx = audioEngine.GetCategory("SFX");
             
-            sfx.SetVolume((float)SaveHandler.GameSaveData.currentSFXVolume);
+            sfx.SetVolume(SaveHandler.GameSaveData.currentSFXVolume);
             
             if (mute == false)
             {
                 AudioCategory music = audioEngine.GetCategory("Music");
-                music.SetVolume((float)SaveHandler.GameSaveData.currentBGVolume);
+                music.SetVolume(SaveHandler.GameSaveData.currentBGVolume);
             }
             else
             {

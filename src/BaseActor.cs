@@ -113,7 +113,7 @@ namespace ProjectCrimsonNinja
         public string Shout()
         {
 			// Needs a NumberLock value in the object data.
-			return this.ToString() + "-" + ((OgmoIntegerValue)objectData.GetValue<OgmoIntegerValue>("NumberLock")).Value;
+			return this.ToString() + "-" + objectData.GetValue<OgmoIntegerValue>("NumberLock").Value;
         }
         virtual public void ReceiveShout(string shout) { }
         #endregion

@@ -344,7 +344,7 @@ namespace ProjectCrimsonNinja
             {
                 // The check is inverted on purpose: when the object's FacingLeft is false,
                 // facingLeft is set true, and facingLeft then shoots RIGHT below.
-                if ( !(objectData).GetValue<OgmoBooleanValue>("FacingLeft").Value)
+                if ( !objectData.GetValue<OgmoBooleanValue>("FacingLeft").Value)
                 {
                     facingLeft = true;
                 }
@@ -401,7 +401,7 @@ namespace ProjectCrimsonNinja
         {
             if (!specificEnemyStart)
             {
-                Direction direction = (Direction)((objectData).GetValue<OgmoIntegerValue>("Direction")).Value;
+                Direction direction = (Direction)objectData.GetValue<OgmoIntegerValue>("Direction").Value;
                 int distance = level.TileManager.NearestTileAndDistance(body, direction) - 1;
                 boolList.Add("Firing", false);
                
@@ -538,14 +538,14 @@ namespace ProjectCrimsonNinja
                 {
                     // The grid is indexed by pixel coordinates, so a rectangle edge outside the
                     // grid would throw an exception here.
-                    if (level.TileManager.ReturnGridMesh()[(int)body.Rectangle.Left, (int)body.Rectangle.Bottom] == 0)
+                    if (level.TileManager.ReturnGridMesh()[body.Rectangle.Left, body.Rectangle.Bottom] == 0)
                     {
                         toFollowPlayer = 0;
                     }
                 }
                 if (!facingLeft)
                 {
-                    if (level.TileManager.ReturnGridMesh()[(int)body.Rectangle.Right, (int)body.Rectangle.Bottom] == 0)
+                    if (level.TileManager.ReturnGridMesh()[body.Rectangle.Right, body.Rectangle.Bottom] == 0)
                     {
                         toFollowPlayer = 0;
                     }

@@ -87,15 +87,15 @@ namespace ProjectCrimsonNinja
             switch (health)
             {
                 case 3:
-                    Speed = (float)2.25;
+                    Speed = 2.25f;
                     RequiredWait = 70;
                     break;
                 case 2:
-                    Speed = (float)2.75;
+                    Speed = 2.75f;
                     RequiredWait = 55;
                     break;
                 case 1:
-                    Speed = (float)2.95;
+                    Speed = 2.95f;
                     RequiredWait = 40;
                     break;
             }

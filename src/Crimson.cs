@@ -217,7 +217,7 @@ namespace ProjectCrimsonNinja
                 // touches the bottom, repeating.
                 if (!touchedTop)
                 {
-                    body.Move((float)(xDirection * xSpeed), -1 * ySpeed);
+                    body.Move(xDirection * xSpeed, -1 * ySpeed);
 
                     if (TouchesTop())
                     {
@@ -226,7 +226,7 @@ namespace ProjectCrimsonNinja
                 }
                 else
                 {
-                    body.Move((float)(xDirection * xSpeed), 1 * ySpeed);
+                    body.Move(xDirection * xSpeed, 1 * ySpeed);
 
                     if (TouchesBottom())
                     {
@@ -334,7 +334,7 @@ namespace ProjectCrimsonNinja
             if (health <= 5)
             {
                 // Spin rate is xSpeed * 2 degrees per draw, so it speeds up as health drops.
-                body.Rotation += MathHelper.ToRadians((float)(xSpeed * 2));
+                body.Rotation += MathHelper.ToRadians(xSpeed * 2);
             }
 
             idle.Update(gameTime);
@@ -856,7 +856,7 @@ namespace ProjectCrimsonNinja
                     {
                         // Drawn at 3x scale against the top-right corner: x is screen width minus
                         // three image widths.
-                        spriteBatch.Draw(image, new Vector2((float)(ProjectCrimsonNinja.ScreenWidth - image.Width * 3), 0), null, Color.White, 0f, Vector2.Zero, 3, SpriteEffects.None, 1);
+                        spriteBatch.Draw(image, new Vector2(ProjectCrimsonNinja.ScreenWidth - image.Width * 3, 0), null, Color.White, 0f, Vector2.Zero, 3, SpriteEffects.None, 1);
                     }
                 }
             }

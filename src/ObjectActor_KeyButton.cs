@@ -28,7 +28,7 @@ namespace ProjectCrimsonNinja
 			body.BeforeCollision += BeforeCollision;
 			body.AfterCollision += AfterCollision;
 
-			idNumber = ((OgmoIntegerValue)objectData.GetValue<OgmoIntegerValue>("NumberLock")).Value;
+			idNumber = objectData.GetValue<OgmoIntegerValue>("NumberLock").Value;
 		}
 		#endregion
 

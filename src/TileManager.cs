@@ -125,7 +125,7 @@ namespace ProjectCrimsonNinja
         {
             Rectangle cameraRect = Level.LevelCamera.CameraRectangle;
 
-            int offset = (byte)1;
+            int offset = 1;
 
             // Left and top move out by one tile while the size grows by one tile, so the right and
             // bottom edges stay at the camera's edges. The top offset uses Tile.Width.
@@ -134,7 +134,7 @@ namespace ProjectCrimsonNinja
             
             // The scanned window reaches five tiles past the camera on every side. x2 and y2 are
             // exclusive and clamped to the grid size.
-            int inSightOffset = (byte)5;
+            int inSightOffset = 5;
 
             // Draw and DrawLayer reuse x1..y2, so Update must run before Draw. Until then all four
             // are 0 and nothing on the grid is drawn.

@@ -497,7 +497,7 @@ namespace ProjectCrimsonNinja
             private void DrawHelper(SpriteBatch spriteBatch, Vector2 vector)
             {
                 // Layer depth grows with level number, 0.05 per level.
-                spriteBatch.Draw(this.texture, vector, null, Color.White, 0, Vector2.Zero, 1.0f, SpriteEffects.None, (float)this.level * 0.05f);
+                spriteBatch.Draw(this.texture, vector, null, Color.White, 0, Vector2.Zero, 1.0f, SpriteEffects.None, this.level * 0.05f);
             }
 
         }
