@@ -412,12 +412,12 @@ namespace ProjectCrimsonNinja
                 if (direction == Direction.DOWN || direction == Direction.UP)
                 {
                     orientation = Flame.Orientation.Vertical;
-                    orientationVector = new Vector2(0, 48);
+                    orientationVector = new Vector2(0, Tile.Height);
                 }
                 else
                 {
                     orientation = Flame.Orientation.Horizontal;
-                    orientationVector = new Vector2(48, 0);
+                    orientationVector = new Vector2(Tile.Width, 0);
                 }
                 int sign=0;
                 if (direction == Direction.DOWN|| direction == Direction.RIGHT)
@@ -715,13 +715,13 @@ namespace ProjectCrimsonNinja
                 int width=0;int height=0;
                 if (orientation == Orientation.Horizontal)
                 {
-                    width = 48*parts;
+                    width = Tile.Width*parts;
                     height = 24;
                 }
                 else
                 {
                     width = 24;
-                    height = 48 * parts;
+                    height = Tile.Height * parts;
                 }
                 body = new CollisionBody(level.CollisionEngine, width, height, position);
                 body.CollisionNumber = CollisionBody.CollisionType.NegativeObject;

@@ -24,8 +24,8 @@ namespace ProjectCrimsonNinja
             texture = tileset.Texture;
             rectangle = new Rectangle(tile.TextureOffset.X, tile.TextureOffset.Y, tileset.TileWidth, tileset.TileHeight); 
 
-            int gridXAmount = rectangle.X / 48;
-            int gridYAmount = rectangle.Y / 48;
+            int gridXAmount = rectangle.X / Tile.Width;
+            int gridYAmount = rectangle.Y / Tile.Height;
 
             // For a tile at offset (96, 0): gridX is 2, so x shifts by 2 * 2 + 1 = 5 to 101, and y
             // shifts by 1.

@@ -31,9 +31,8 @@ namespace ProjectCrimsonNinja
             : base()
         {
             graphics = new GraphicsDeviceManager(this);
-            // Matches ScreenWidth and ScreenHeight, which the camera uses for clamping.
-            graphics.PreferredBackBufferWidth = 1280;
-            graphics.PreferredBackBufferHeight = 720;
+            graphics.PreferredBackBufferWidth = ScreenWidth;
+            graphics.PreferredBackBufferHeight = ScreenHeight;
 
 
             Content.RootDirectory = "Content";
