@@ -19,7 +19,7 @@ namespace ProjectCrimsonNinja
         /// menus.
         /// </summary>
         public static bool GameHasBegun { get; set; }
-        private ContentManager ContentManager { get { return (ContentManager)Game.Content; } }
+        private ContentManager ContentManager { get { return Game.Content; } }
         public static Rectangle ScreenRectangle = new Rectangle(0, 0, ProjectCrimsonNinja.ScreenWidth, ProjectCrimsonNinja.ScreenHeight);
         public static Rectangle TextRectangle = new Rectangle(580, 88, 630, 280);
 
@@ -1423,7 +1423,7 @@ namespace ProjectCrimsonNinja
                     {
                         if (!SaveHandler.Loaded)
                         {
-                            ((SaveDevice)SaveHandler.SaveDevice).PromptForDevice();
+                            SaveHandler.SaveDevice.PromptForDevice();
                         }
                             
                     }
