@@ -576,9 +576,9 @@ namespace ProjectCrimsonNinja
                 {
                     // Best time is stored in seconds and shown as a TimeSpan. For example, 75 is
                     // shown as 00:01:15.
-                    TimeSpan testSpan = TimeSpan.FromSeconds(SaveHandler.GameSaveData.ReturnTime(levelSelected, i));
+                    TimeSpan bestTime = TimeSpan.FromSeconds(SaveHandler.GameSaveData.ReturnTime(levelSelected, i));
                     MenuHandler.DrawStringHelper(levelStuff[levelSelected][i].OptionText, spriteBatch, smallFont, new Vector2(TextRectangle.Left + 50, TextRectangle.Top + 25 + 22 * i), false, chapterSelected == i && !backSelected ? Color.Yellow : Color.White);
-                    MenuHandler.DrawStringHelper(testSpan.ToString(), spriteBatch, smallFont, new Vector2(TextRectangle.Left + 200, TextRectangle.Top + 25 + 22 * i), false, chapterSelected == i && !backSelected ? Color.Yellow : Color.White);
+                    MenuHandler.DrawStringHelper(bestTime.ToString(), spriteBatch, smallFont, new Vector2(TextRectangle.Left + 200, TextRectangle.Top + 25 + 22 * i), false, chapterSelected == i && !backSelected ? Color.Yellow : Color.White);
                     // The last level of each act never shows a coin slot, and neither does the
                     // ninth level of act 6.
                     if (i != levelStuff[levelSelected].Count - 1)
