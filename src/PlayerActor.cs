@@ -111,7 +111,7 @@ namespace ProjectCrimsonNinja
             : base(level, 46, 92, position, objectData)
         {
             currentPlayerState = PlayerState.Standing;
-            @unmanaged = true;
+            unmanaged = true;
             body.IsStatic = false;
 
             jumpingTimer = new Tools.Timer(0.3f);

@@ -279,7 +279,7 @@ namespace ProjectCrimsonNinja
                 // another check below also matches the name.
                 if (objectLayer[i].Name == "PlayerActor") //IF THERE IS A PLAYER, THIS SETS THE PLAYER LINKED ACTOR
                 {
-                    PlayerActor playerActor = new PlayerActor(level, objectLayer[i].Position, (OgmoObject)objectLayer[i]);
+                    PlayerActor playerActor = new PlayerActor(level, objectLayer[i].Position, objectLayer[i]);
                     level.SetPlayerOne(playerActor);
                 }
                 // The object position is truncated to a cell, and the actor is rebuilt at that
