@@ -40,8 +40,8 @@ namespace ProjectCrimsonNinja
         //Check point for each screen.
         public Vector2 CurrentCheckpoint;
 
-        //Different types of levels have different level names
-        private LevelType LevelName;
+        //Different types of levels have different effects
+        private LevelType levelType;
 
         //The clouds which appear in City-level maps.
         private CloudEffect clouds;
@@ -197,9 +197,9 @@ namespace ProjectCrimsonNinja
 
             // The level index casts straight onto LevelType: 0 is City, 1 is Jungle, and so on
             // through 5.
-            LevelName = (LevelType)level;
+            levelType = (LevelType)level;
 
-            switch (LevelName)
+            switch (levelType)
             {
                 case LevelType.City:
                     clouds = new CloudEffect(this);
@@ -390,7 +390,7 @@ namespace ProjectCrimsonNinja
 
             if (introDisplayingLevelName)
             {
-                Rectangle recte = new Rectangle(0, 0, ProjectCrimsonNinja.ScreenWidth, 30);
+                Rectangle titleBar = new Rectangle(0, 0, ProjectCrimsonNinja.ScreenWidth, 30);
                 SpriteFont sfont = ContentManager.Load<SpriteFont>("fonts/TextFont");
                 // Level and chapter are zero-based internally but displayed one-based. For
                 // example, level 0, chapter 4 shows as "1-5".
@@ -398,8 +398,8 @@ namespace ProjectCrimsonNinja
                 Vector2 origin = sfont.MeasureString(text) / 2;
                 origin = new Vector2((int)origin.X, (int)origin.Y);
 
-                spriteBatch.Draw(handler.Game.Content.Load<Texture2D>("assets/etc/collision"), recte, recte, Color.Black, 0, Vector2.Zero, SpriteEffects.None, .99f);
-                spriteBatch.DrawString(sfont, text, new Vector2(recte.Center.X, recte.Center.Y), Color.White, 0, origin, 1, SpriteEffects.None, 1f);
+                spriteBatch.Draw(handler.Game.Content.Load<Texture2D>("assets/etc/collision"), titleBar, titleBar, Color.Black, 0, Vector2.Zero, SpriteEffects.None, .99f);
+                spriteBatch.DrawString(sfont, text, new Vector2(titleBar.Center.X, titleBar.Center.Y), Color.White, 0, origin, 1, SpriteEffects.None, 1f);
 
                 introDisplayCounter++;
                 // The title shows for 180 calls, which is three seconds at 60 draws a second.

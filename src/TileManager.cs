@@ -414,7 +414,7 @@ namespace ProjectCrimsonNinja
             int atGridY = (int)body.Position.Y / Tile.Height;
             
             Vector2 place = body.Position;
-            Direction directionVector = Direction.DOWN;
+            Direction direction = Direction.DOWN;
             int upTile = 0;
             int rightTile = 0;
             int downTile = 0;
@@ -438,7 +438,7 @@ namespace ProjectCrimsonNinja
                 // it is.
                 if (leftTile < rightTile && leftTile < downTile && leftTile < upTile)
                 {
-                    directionVector = Direction.LEFT;
+                    direction = Direction.LEFT;
                     if (snapBody)
                     {
                         body.FlipBody();
@@ -449,7 +449,7 @@ namespace ProjectCrimsonNinja
                 }
                 else if (rightTile < leftTile && rightTile < downTile && rightTile < upTile)
                 {
-                    directionVector = Direction.RIGHT;
+                    direction = Direction.RIGHT;
                     if (snapBody)
                     {
                         body.FlipBody();
@@ -459,7 +459,7 @@ namespace ProjectCrimsonNinja
                 }
                 else if (upTile < downTile && upTile < leftTile && upTile < rightTile || upTile == rightTile && upTile < downTile || upTile == leftTile && upTile < downTile)
                 {
-                    directionVector = Direction.UP;
+                    direction = Direction.UP;
                     if (snapBody)
                     {
                         body.Rotation = MathHelper.ToRadians(180);
@@ -468,7 +468,7 @@ namespace ProjectCrimsonNinja
                 }
                 else if (downTile < upTile && downTile < leftTile && downTile < rightTile || downTile == rightTile && downTile < upTile || downTile == leftTile && downTile < upTile)
                 {
-                    directionVector = Direction.DOWN;
+                    direction = Direction.DOWN;
                     place = new Vector2(SafeArray(objectTileGrid, atGridX, atGridY + downTile).Body.Position.X, SafeArray(objectTileGrid, atGridX, atGridY + downTile).Body.Position.Y - Tile.Height / 2 - body.Height / 2);
                 }
                
@@ -476,7 +476,7 @@ namespace ProjectCrimsonNinja
             {
                 body.MoveToVector2(place);
             }
-            return directionVector;
+            return direction;
         }
 
         /// <summary>
