@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ProjectCrimsonNinja.Tests
 {
-    /// <summary>The rules the jobs rest on: medals, timers and the camera.</summary>
+    /// <summary>The rules play rests on: medals, timers and the camera.</summary>
     [Collection("Game")]
     public class RuleTests
     {
