@@ -75,25 +75,23 @@ namespace ProjectCrimsonNinja.Tests
             Assert.Equal(new[] { 8 }, fired);
             Assert.Equal(0.25, timer.CurrentTime);
 
-            // A tick length keeps each tick raised for that long.
-            timer = new Tools.Timer(1.0, 3, 0.25);
-            ticks.Clear();
-            for (int i = 1; i <= 7; i++)
+            // The frames, out of the given number of steps, on which a tick is reported.
+            List<int> Ticks(Tools.Timer t, double seconds, int frames)
             {
-                timer.UpdateTimerAndCheck(step);
-                if (timer.TickReached()) ticks.Add(i);
+                List<int> reached = new List<int>();
+                for (int i = 1; i <= frames; i++)
+                {
+                    t.UpdateTimerAndCheck(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(seconds)));
+                    if (t.TickReached()) reached.Add(i);
+                }
+                return reached;
             }
-            Assert.Equal(new[] { 1, 2, 3, 4, 6, 7 }, ticks);
+
+            // A tick length keeps each tick raised for that long.
+            Assert.Equal(new[] { 1, 2, 3, 4, 6, 7 }, Ticks(new Tools.Timer(1.0, 3, 0.25), 0.125, 7));
 
             // Three ticks are all: progress at 99.75 percent, short of the limit, raises no fourth.
-            timer = new Tools.Timer(2.0, 3, 0);
-            ticks.Clear();
-            for (int i = 1; i <= 6; i++)
-            {
-                timer.UpdateTimerAndCheck(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.3325)));
-                if (timer.TickReached()) ticks.Add(i);
-            }
-            Assert.Equal(new[] { 1, 2, 4 }, ticks);
+            Assert.Equal(new[] { 1, 2, 4 }, Ticks(new Tools.Timer(2.0, 3, 0), 0.3325, 6));
         }
 
         [Fact]
